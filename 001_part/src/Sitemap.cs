@@ -114,7 +114,7 @@ public class Sitemap
         attr.Value = "http://www.w3.org/2001/XMLSchema-instance";
         root.Attributes.Append(attr);
 
-        XmlAttribute attr2 = doc.CreateAttribute("xsi:schemaLocation");
+        XmlAttribute attr2 = doc.CreateAttribute("xsi", "schemaLocation", "http://www.w3.org/2001/XMLSchema-instance");
         attr2.Value = "http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd";
         root.Attributes.Append(attr2);
 
