@@ -45,23 +45,27 @@ public class Part001Tests
 
         string xml = sitemap.GetSitemap();
         Assert.StartsWith("<?xml version=\"1.0\"?><urlset xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" " +
-            "xsi:schemaLocation=\"http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd\">", xml);
+            "xsi:schemaLocation=\"http://www.sitemaps.org/schemas/sitemap/0.9 http://www.sitemaps.org/schemas/sitemap/0.9/sitemap.xsd\" xmlns=\"http://www.sitemaps.org/schemas/sitemap/0.9\">", xml);
         Assert.Contains("<url><loc>" + Path.Combine(root, "index.html") + "</loc><lastmod>" +
-            DateTime.Now.ToString("yyyy-MM-dd") + "</lastmod><changefreq /></url>", xml);
+            DateTime.Now.ToString("yyyy-MM-dd") + "</lastmod><changefreq>monthly</changefreq></url>", xml);
         Assert.Equal(Path.Combine(root, "docs/deep/b.PDF") + "\n" + Path.Combine(root, "docs/a.htm") + "\n" +
             Path.Combine(root, "index.html") + "\n", sitemap.GetFilelist());
         Assert.Equal(3, sitemap.GetFoundURLs());
         Assert.Equal(3, sitemap.GetFoundFolders());
+        Assert.Equal(3, sitemap.GetIndexedURLs());
+        Assert.Equal(2, sitemap.GetIndexedFolders());
     }
 
     [Fact]
-    public void SaveSitemapAsyncWritesSitemapFileName()
+    public async System.Threading.Tasks.Task SaveSitemapAsyncWritesSitemapFileNameOrFails()
     {
         Settings001 settings = Settings(TestTree.Make());
 
-        Sitemap001.SaveSitemapAsync(settings, "<urlset />");
+        await Sitemap001.SaveSitemapAsync(settings, "<urlset />");
 
-        Assert.Equal("<urlset />", TestTree.WaitFor(settings.SitemapFileName, "<urlset />"));
+        Assert.Equal("<urlset />", File.ReadAllText(settings.SitemapFileName));
+        settings.SitemapFileName = Path.Combine(settings.RootFolder, "missing", "sitemap.xml");
+        await Assert.ThrowsAsync<DirectoryNotFoundException>(() => Sitemap001.SaveSitemapAsync(settings, "<urlset />"));
     }
 
     [Fact]

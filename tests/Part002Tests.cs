@@ -38,6 +38,7 @@ public class Part002Tests
     public void ProcessBaseFolderWritesSitemapAndIndexIntoRootFolder()
     {
         string root = TestTree.Make(TestTree.Site);
+        File.WriteAllText(Path.Combine(root, "a&b.html"), "");
         SaveSettings(root);
         SitemapWriter1.Sitemap sitemap = new SitemapWriter1.Sitemap();
 
@@ -47,13 +48,38 @@ public class Part002Tests
         Assert.StartsWith("<?xml version=\"1.0\" encoding=\"UTF-8\"?><!-- Sitemap Generator results for " + root, xml);
         Assert.Contains(Environment.NewLine + "     <loc>/docs/a.htm</loc>" + Environment.NewLine + "     <lastmod>", xml);
         Assert.Contains("<loc>/index.html</loc>", xml);
+        Assert.Contains("<loc>/a&amp;b.html</loc>", xml);
+        Assert.Contains("<loc>http://site.example/?h=", xml);
         Assert.EndsWith("</url></urlset>", xml);
         Assert.Contains("/images/x.html->", sitemap.GetFilelist());
-        Assert.Equal(3, sitemap.GetIndexedURLs());
+        Assert.Equal(4, sitemap.GetIndexedURLs());
         Assert.Equal(3, sitemap.GetFoundURLs());
         Assert.Equal(3, sitemap.GetFoundFolders());
-        Assert.Equal(xml, TestTree.WaitFor(Path.Combine(root, "sitemap.xml"), xml));
-        Assert.Contains("<loc>http://site.example/sitemap.xml</loc>", TestTree.WaitFor(Path.Combine(root, "sitemap_index.xml")));
+        Assert.Equal(xml, File.ReadAllText(Path.Combine(root, "sitemap.xml")));
+        Assert.Contains("<loc>http://site.example/sitemap.xml</loc>", File.ReadAllText(Path.Combine(root, "sitemap_index.xml")));
+    }
+
+    [Fact]
+    public void WithoutASettingsFileTheFailedWriteReachesTheCaller()
+    {
+        string root = TestTree.Make(TestTree.Site);
+        TestTree.EnterNewFolder();
+
+        Assert.Throws<ArgumentNullException>(() => new SitemapWriter1.Sitemap().ProcessBaseFolder(root, 6, new string[0], new[] { ".html" }));
+    }
+
+    [Fact]
+    public void DepthAndExcludedFoldersApplyToEachFolderAlone()
+    {
+        string root = TestTree.Make(TestTree.Site);
+        SaveSettings(root);
+        SitemapWriter1.Sitemap sitemap = new SitemapWriter1.Sitemap();
+
+        sitemap.ProcessBaseFolder(root, 2, new[] { Path.Combine(root, "images") }, new[] { ".html", ".htm", ".PDF" });
+
+        Assert.StartsWith("/docs/a.htm->", sitemap.GetFilelist());
+        Assert.Contains("/index.html->", sitemap.GetFilelist());
+        Assert.Equal(2, sitemap.GetIndexedURLs());
     }
 
     [Fact]
@@ -69,6 +95,10 @@ public class Part002Tests
         Assert.StartsWith("/style.css->", sitemap.GetFilelist());
         Assert.Equal(1, sitemap.GetIndexedURLs());
         Assert.Equal(5, sitemap.GetFoundURLs());
-        TestTree.WaitFor(Path.Combine(root, "sitemap_index.xml"));
+
+        SitemapWriter1.Sitemap all = new SitemapWriter1.Sitemap();
+        all.ProcessBaseFolder(root, 6, new string[0]);
+        Assert.Contains("/docs/deep/b.PDF->", all.GetFilelist());
+        Assert.DoesNotContain("web.config", all.GetFilelist());
     }
 }

@@ -26,6 +26,7 @@ public class ProgramTests
         Assert.Equal(3, sitemap.GetIndexedURLs());
         Assert.Equal(3, sitemap.GetFoundFolders());
         Assert.Equal(2, sitemap.GetIndexedFolders());
+        Assert.Equal("http://site.example/index.html\n", Scan(TestTree.Make("index.html", "Images/x.html")).GetFilelist());
     }
 
     [Fact]
@@ -45,6 +46,7 @@ public class ProgramTests
         Assert.Equal(xml, sitemap.GetSitemap());
         Assert.Equal(7, sitemap.GetFoundURLs());
         Assert.Equal(4, sitemap.GetIndexedURLs());
+        Assert.Contains("<loc>http://site.example/a&amp;b.html</loc>", Scan(TestTree.Make("a&b.html")).GetSitemap());
     }
 
     [Fact]
@@ -88,20 +90,22 @@ public class ProgramTests
         Assert.Contains("    \"SiteURL\" : \"http://changed.example/\",\n", shown);
         Assert.Contains("    \"depth\" : \"2\",\n", shown);
         Assert.Contains("    \"IncludeExtensions\" : [\n        \".htm\",\n", shown);
-        Assert.Contains("        \".zip\"\n    ]\n", shown);
+        Assert.Contains("        \".zip\"\n    ],\n    \"ExcludeFolders\"", shown);
         Assert.Contains("    \"ExcludeFiles\" : [\n\n    ]\n}\n", shown);
     }
 
     [Fact]
-    public void WriteSitemapSavesToSitemapFileName()
+    public async System.Threading.Tasks.Task WriteSitemapSavesToSitemapFileNameOrFails()
     {
         string root = TestTree.Make(TestTree.Site);
         Sitemap sitemap = Scan(root);
         MySettings settings = AppSettings<MySettings>.Load(Path.Combine(root, "settings.json"));
 
-        Sitemap.SaveSitemapAsync(settings, sitemap.GetSitemap());
+        await Sitemap.SaveSitemapAsync(settings, sitemap.GetSitemap());
 
-        Assert.Equal(sitemap.GetSitemap(), TestTree.WaitFor(settings.SitemapFileName, sitemap.GetSitemap()));
+        Assert.Equal(sitemap.GetSitemap(), File.ReadAllText(settings.SitemapFileName));
+        settings.SitemapFileName = Path.Combine(root, "missing", "sitemap.xml");
+        await Assert.ThrowsAsync<DirectoryNotFoundException>(() => Sitemap.SaveSitemapAsync(settings, ""));
     }
 
     [Theory]

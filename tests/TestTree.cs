@@ -1,9 +1,8 @@
 using System;
 using System.IO;
-using System.Threading;
 
 /// <summary>
-/// Makes small site trees in fresh temp folders and waits for files that async void methods write.
+/// Makes small site trees in fresh temp folders.
 /// </summary>
 static class TestTree
 {
@@ -30,20 +29,5 @@ static class TestTree
         string folder = Make();
         Directory.SetCurrentDirectory(folder);
         return folder;
-    }
-
-    public static string WaitFor(string path, string expected = null)
-    {
-        for (int i = 0; i < 100; i++)
-        {
-            try
-            {
-                if (File.Exists(path) && (expected == null ? new FileInfo(path).Length > 0 : File.ReadAllText(path) == expected))
-                    break;
-            }
-            catch (IOException) { }
-            Thread.Sleep(50);
-        }
-        return File.ReadAllText(path);
     }
 }

@@ -109,7 +109,8 @@ public class Sitemap
         doc.AppendChild(dec);
 
 
-        XmlNode root = doc.CreateElement("urlset");
+        const string ns = "http://www.sitemaps.org/schemas/sitemap/0.9";
+        XmlNode root = doc.CreateElement("urlset", ns);
         XmlAttribute attr = doc.CreateAttribute("xmlns:xsi");
         attr.Value = "http://www.w3.org/2001/XMLSchema-instance";
         root.Attributes.Append(attr);
@@ -122,19 +123,20 @@ public class Sitemap
 
         foreach (string file in urls.Keys)
         {
-            XmlNode url = doc.CreateElement("url");
+            XmlNode url = doc.CreateElement("url", ns);
             root.AppendChild(url);
-            XmlNode loc = doc.CreateElement("loc");
+            XmlNode loc = doc.CreateElement("loc", ns);
             // The key is the local path as returned by Directory.GetFiles, so loc holds a path
             // rooted at the base folder.
             loc.InnerText = file;
             url.AppendChild(loc);
-            XmlElement lastmod = doc.CreateElement("lastmod");
+            XmlElement lastmod = doc.CreateElement("lastmod", ns);
             // Only the date part is written, as year-month-day with invariant digits, whatever the
             // machine culture.
             lastmod.InnerText = urls[file].ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             url.AppendChild(lastmod);
-            XmlElement changefreq = doc.CreateElement("changefreq");
+            XmlElement changefreq = doc.CreateElement("changefreq", ns);
+            changefreq.InnerText = "monthly";
             url.AppendChild(changefreq);
         }
 
@@ -185,7 +187,10 @@ public class Sitemap
                 // read and each direct subfolder is called with depth 1, which reads its own files
                 // and recurses no further. Depth 1 or less reads only the base folder's files.
                 if (depth > 1)
+                {
+                    indexedFolders++;
                     GetFilesAndFolders(folder, depth - 1, excludedFolders, includedFileExtensions);
+                }
             }
         }
 
@@ -196,6 +201,7 @@ public class Sitemap
             if (includedFileExtensions == null || includedFileExtensions.Count(f => file.ToLower().EndsWith(f.ToLower())) > 0)
             {
                 AddUrl(file, GetLastModifiedDate(file));
+                indexedUrls++;
 
             }
         }
@@ -262,10 +268,10 @@ public class Sitemap
 
     int visitedUrls = 0;
 
-    public static async void SaveSitemapAsync(MySettings settings, String sitemap)
+    public static async Task SaveSitemapAsync(MySettings settings, String sitemap)
     {
-        // The async void method returns at the first await, before the write finishes. The file
-        // named in the settings is created or overwritten.
+        // Returns at the first await, before the write finishes, with a task that completes or
+        // fails with it. The file named in the settings is created or overwritten.
         await Task.Run(() => File.WriteAllText(settings.SitemapFileName, sitemap));
     }
 

@@ -20,15 +20,15 @@ namespace SitemapWriter1
     public class Sitemap
     {
         /// <summary>
-        /// Appends one url element, each tag on a fresh line, with the date reduced to its
-        /// year-month-day part and fixed values changefreq monthly and priority 0.5.
+        /// Appends one url element, each tag on a fresh line, with the url escaped for XML, the date
+        /// reduced to its year-month-day part and fixed values changefreq monthly and priority 0.5.
         /// </summary>
         public void AddUrl(string url, DateTime date)
         {
             var dateString = date.ToString("yyyy-MM-dd");
             int count = PagesIndexed;
             sb.AppendFormat("{0} <url>", Environment.NewLine);
-            sb.AppendFormat("{0}     <loc>{1}</loc>", Environment.NewLine, url);
+            sb.AppendFormat("{0}     <loc>{1}</loc>", Environment.NewLine, System.Security.SecurityElement.Escape(url));
             sb.AppendFormat("{0}     <lastmod>{1}</lastmod>", Environment.NewLine, dateString);
             sb.AppendFormat("{0}     <changefreq>monthly</changefreq>", Environment.NewLine);
             sb.AppendFormat("{0}     <priority>0.5</priority>", Environment.NewLine);
@@ -75,8 +75,8 @@ namespace SitemapWriter1
         /// </summary>
         private string[] SkipFileExtensions;
         /// <summary>
-        /// Incremented after each non-excluded subfolder finishes and never reset during the walk;
-        /// once it equals depth, ProcessDirectory returns at once.
+        /// The nesting level of the folder being walked: raised on entering a non-excluded subfolder
+        /// and lowered on leaving it; once it equals depth, ProcessDirectory returns at once.
         /// </summary>
         private int Recursions;
         private int depth;
@@ -124,7 +124,8 @@ namespace SitemapWriter1
             ProcessDirectory(baseFolder);
 
             // Adds one more entry after the walk: BaseSiteAddress followed by a ?h= query with a
-            // new GUID, so it differs on every run.
+            // new GUID, so it differs on every run. The address is SiteURL of the saved settings.
+            BaseSiteAddress = MySettings.Load().SiteURL;
             AddUrl(BaseSiteAddress + "?h=" + Guid.NewGuid().ToString(), DateTime.Now);
             sb.Append("</urlset>");
 
@@ -132,8 +133,9 @@ namespace SitemapWriter1
 
             string sitemap = sb.ToString();
 
-            // The output location comes from the saved settings file, not from baseFolder.
-            SaveSitemapAsync(MySettings.Load(), sitemap);
+            // The output location comes from the saved settings file, not from baseFolder. A failed
+            // write is thrown to the caller.
+            SaveSitemapAsync(MySettings.Load(), sitemap).GetAwaiter().GetResult();
         }
 
         public string GetSitemap()
@@ -159,7 +161,7 @@ namespace SitemapWriter1
         /// it; the index address is SiteURL joined directly to the file name, so SiteURL needs its
         /// trailing slash.
         /// </summary>
-        public async static void SaveSitemapAsync(MySettings settings, string sitemap)
+        public async static System.Threading.Tasks.Task SaveSitemapAsync(MySettings settings, string sitemap)
         {
             string folder = settings.RootFolder;
             string site = settings.SiteURL;
@@ -184,8 +186,7 @@ namespace SitemapWriter1
         private void ProcessDirectory(string startLocation)
         {
 
-            // The depth cut-off is compared with the shared Recursions counter, not with this
-            // call's nesting level.
+            // The depth cut-off is compared with this call's nesting level, kept in Recursions.
             if (Recursions == this.depth)
             {
                 return;
@@ -203,12 +204,12 @@ namespace SitemapWriter1
                     var seoFriendlyFolderName = MakeUrlRewriteFriendly(folderName);
                     var folderInfo = dir.LastWriteTime;
 
-                    // A subfolder is skipped when its parent's full path equals the parent of an
-                    // excluded entry's full path; a null list excludes nothing.
+                    // A subfolder is skipped when its full path equals an excluded entry's full
+                    // path; a null list excludes nothing.
                     foreach (var excluded in CustomFoldersToExclude ?? new string[0])
                     {
-                        string s1 = Directory.GetParent(Path.GetFullPath(directory)).FullName;
-                        string s2 = Path.GetDirectoryName(Path.GetFullPath(excluded)); ;
+                        string s1 = Path.GetFullPath(directory);
+                        string s2 = Path.GetFullPath(excluded); ;
 
                         if (s1 == s2)
                         {
@@ -219,8 +220,15 @@ namespace SitemapWriter1
 
                     if (!exclude)
                     {
-                        ProcessDirectory(directory);
                         Recursions++;
+                        try
+                        {
+                            ProcessDirectory(directory);
+                        }
+                        finally
+                        {
+                            Recursions--;
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -270,9 +278,8 @@ namespace SitemapWriter1
 
                     try
                     {
-                        // A null extension list makes Contains throw, which the catch below
-                        // traces, so no file is indexed.
-                        if (SkipFileExtensions.Contains(Path.GetExtension(file)))
+                        // A null extension list indexes every file.
+                        if (SkipFileExtensions == null || SkipFileExtensions.Contains(Path.GetExtension(file)))
                         {
                             PagesFound--;
                             // Hash signs are escaped as %23 so they are not read as a fragment,

@@ -58,9 +58,9 @@ public class MySettings : AppSettings<MySettings>
                  "    \"RootFolder\" : \"" + RootFolder + "\",\n" +
                  "    \"SitemapFileName\" : \"" + SitemapFileName + "\",\n" +
                  "    \"depth\" : \"" + depth.ToString() + "\",\n" +
-                 "    \"IncludeExtensions\" : [\n" + inclExt + "    ]\n" +
+                 "    \"IncludeExtensions\" : [\n" + inclExt + "    ],\n" +
 
-                 "    \"ExcludeFolders\" : [\n" + exclFol + "    ]\n" +
+                 "    \"ExcludeFolders\" : [\n" + exclFol + "    ],\n" +
 
                  "    \"ExcludeFiles\" : [\n" + exclFil + "    ]\n" +
 

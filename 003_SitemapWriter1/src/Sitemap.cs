@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 
 /// <summary>
 /// The whole folder scan runs in the constructor. GetSitemap then adds the header, root entry and
@@ -81,8 +82,8 @@ public class Sitemap
 			StringBuilder url_XML = new StringBuilder(urlStart, 1000);
 
 			// Invariant culture keeps the decimal point a dot ("0.5", never "0,5"). lastmod is the
-			// local date of the last write.
-			url_XML.Append(locStart + url + locEnd + lastmodStart + date.ToString("yyyy-MM-dd") + lastmodEnd +
+			// local date of the last write. The url is escaped for XML, so "&" becomes "&amp;".
+			url_XML.Append(locStart + System.Security.SecurityElement.Escape(url) + locEnd + lastmodStart + date.ToString("yyyy-MM-dd") + lastmodEnd +
 				priorityStart + priority.ToString(CultureInfo.InvariantCulture) + priorityEnd + changefreqStart + changefreq + changefreqEnd + urlEnd);
 			sitemap.Append(url_XML);
 		}
@@ -107,7 +108,8 @@ public class Sitemap
 
 	/// <summary>
 	/// depth is the number of levels still allowed below baseFolder. At depth 0 its files are
-	/// listed but no subfolder is entered. The arrays are lowercased in place.
+	/// listed but no subfolder is entered. The arrays are lowercased in place, and folder names are
+	/// lowercased to match.
 	/// </summary>
 	public void ProcessBaseFolder(string baseFolder, int depth, string[] excludedFolders = null, string[] includedFileExtensions = null)
 	{
@@ -142,7 +144,7 @@ public class Sitemap
 			foundFolders++;
 			if (depth > 0)
 			{
-				if (Array.IndexOf(excludedFolders, Path.GetFileName(folder)) < 0)
+				if (Array.IndexOf(excludedFolders, Path.GetFileName(folder).ToLower()) < 0)
 				{
 					indexedFolders++;
 					ProcessBaseFolder(folder, depth - 1, excludedFolders);
@@ -220,9 +222,9 @@ public class Sitemap
 	}
 
 	/// <summary>
-	/// Returns to the caller before the write finishes. No task is returned to await.
+	/// Returns to the caller before the write finishes, with a task that completes or fails with it.
 	/// </summary>
-	public static async void SaveSitemapAsync(MySettings settings, string sitemap)
+	public static async Task SaveSitemapAsync(MySettings settings, string sitemap)
 	{
 		await File.WriteAllTextAsync(settings.SitemapFileName, sitemap);
 	}

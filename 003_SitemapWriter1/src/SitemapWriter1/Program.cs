@@ -94,15 +94,19 @@ namespace SitemapWriter1
 					case 'W':
 						{
 							Console.Write("\n\n-- writing sitemap ... ");
-							// Not awaited, so "Done" can print before the file is written.
-							Sitemap.SaveSitemapAsync(settings, sitemap.GetSitemap());
-							Console.WriteLine("Done --\n\n");
+							// Waits for the write, so "Done" prints only once the file is written.
+							try
+							{
+								Sitemap.SaveSitemapAsync(settings, sitemap.GetSitemap()).GetAwaiter().GetResult();
+								Console.WriteLine("Done --\n\n");
+							}
+							catch (Exception ex) { Console.WriteLine("failed: " + ex.Message + " --\n\n"); }
 							
 							break;
 						}
 					case 'q':
 					case 'Q':
-						{ Environment.Exit(1); break; }
+						{ Environment.Exit(0); break; }
 					default: { Console.WriteLine("\n  Huh???"); break; }
 				}
 			}
