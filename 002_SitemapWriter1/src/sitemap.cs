@@ -125,7 +125,8 @@ namespace SitemapWriter1
 
             // Adds one more entry after the walk: BaseSiteAddress followed by a ?h= query with a
             // new GUID, so it differs on every run. The address is SiteURL of the saved settings.
-            BaseSiteAddress = MySettings.Load().SiteURL;
+            MySettings settings = MySettings.Load();
+            BaseSiteAddress = settings.SiteURL;
             AddUrl(BaseSiteAddress + "?h=" + Guid.NewGuid().ToString(), DateTime.Now);
             sb.Append("</urlset>");
 
@@ -135,7 +136,7 @@ namespace SitemapWriter1
 
             // The output location comes from the saved settings file, not from baseFolder. A failed
             // write is thrown to the caller.
-            SaveSitemapAsync(MySettings.Load(), sitemap).GetAwaiter().GetResult();
+            SaveSitemapAsync(settings, sitemap).GetAwaiter().GetResult();
         }
 
         public string GetSitemap()
