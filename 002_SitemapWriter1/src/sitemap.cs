@@ -73,12 +73,12 @@ namespace SitemapWriter1
         /// Holds the extensions a file must have to be indexed, dot included, matched exactly and
         /// case-sensitively.
         /// </summary>
-        private string[] SkipFileExtensions;
+        private string[] IncludedFileExtensions;
         /// <summary>
         /// The nesting level of the folder being walked: raised on entering a non-excluded subfolder
         /// and lowered on leaving it; once it equals depth, ProcessDirectory returns at once.
         /// </summary>
-        private int Recursions;
+        private int NestingLevel;
         private int depth;
         private string BaseSiteAddress;
         private string BaseFolderLocation;
@@ -99,11 +99,11 @@ namespace SitemapWriter1
             // The walk state must be set before ProcessDirectory reads it; BaseFolderLocation is
             // cut from each file's folder to form its address.
             BaseFolderLocation = baseFolder;
-            Recursions = 0;
+            NestingLevel = 0;
             this.depth = depth;
             CustomFoldersToExclude = excludedFolders;
 
-            SkipFileExtensions = includedFileExtensions;
+            IncludedFileExtensions = includedFileExtensions;
 
 
             sb.Append(
@@ -164,22 +164,20 @@ namespace SitemapWriter1
         /// </summary>
         public async static System.Threading.Tasks.Task SaveSitemapAsync(MySettings settings, string sitemap)
         {
-            string folder = settings.RootFolder;
-            string site = settings.SiteURL;
             await File.WriteAllTextAsync(Path.Combine(settings.RootFolder, settings.SitemapFileName), sitemap);
 
             // Additionally write the sitemap index file
             string sitemapIndex = $"<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
                                   $"<sitemapindex xmlns=\"http://www.sitemaps.org/schemas/sitemap/0.9\">\n" +
                                   $"  <sitemap>\n" +
-                                  $"    <loc>{site}{settings.SitemapFileName}</loc>\n" +
+                                  $"    <loc>{settings.SiteURL}{settings.SitemapFileName}</loc>\n" +
                                   $"    <lastmod>{DateTime.UtcNow:yyyy-MM-dd}</lastmod>\n" +
                                   $" </sitemap>\n" +
                                   $"</sitemapindex>";
 
 
 
-            await File.WriteAllTextAsync(Path.Combine(folder, "sitemap_index.xml"), sitemapIndex);
+            await File.WriteAllTextAsync(Path.Combine(settings.RootFolder, "sitemap_index.xml"), sitemapIndex);
 
 
 
@@ -187,8 +185,8 @@ namespace SitemapWriter1
         private void ProcessDirectory(string startLocation)
         {
 
-            // The depth cut-off is compared with this call's nesting level, kept in Recursions.
-            if (Recursions == this.depth)
+            // The depth cut-off is compared with this call's nesting level, kept in NestingLevel.
+            if (NestingLevel == this.depth)
             {
                 return;
             }
@@ -203,16 +201,16 @@ namespace SitemapWriter1
                     var folderName = Path.GetFileName(directory);
                     var dir = new DirectoryInfo(directory);
                     var seoFriendlyFolderName = MakeUrlRewriteFriendly(folderName);
-                    var folderInfo = dir.LastWriteTime;
+                    var folderLastWrite = dir.LastWriteTime;
 
                     // A subfolder is skipped when its full path equals an excluded entry's full
                     // path; a null list excludes nothing.
                     foreach (var excluded in CustomFoldersToExclude ?? new string[0])
                     {
-                        string s1 = Path.GetFullPath(directory);
-                        string s2 = Path.GetFullPath(excluded); ;
+                        string directoryPath = Path.GetFullPath(directory);
+                        string excludedPath = Path.GetFullPath(excluded);
 
-                        if (s1 == s2)
+                        if (directoryPath == excludedPath)
                         {
                             exclude = true;
                             break;
@@ -221,14 +219,14 @@ namespace SitemapWriter1
 
                     if (!exclude)
                     {
-                        Recursions++;
+                        NestingLevel++;
                         try
                         {
                             ProcessDirectory(directory);
                         }
                         finally
                         {
-                            Recursions--;
+                            NestingLevel--;
                         }
                     }
                 }
@@ -265,11 +263,11 @@ namespace SitemapWriter1
 
                     Trace.WriteLine(fileNameUrl);
 
-                    string epoch = file.Split('\\')[file.Split('\\').Length - 1];
+                    string fileName = file.Split('\\')[file.Split('\\').Length - 1];
 
                     string fullName = file;
                     Trace.WriteLine(fullName);
-                    Trace.WriteLine(epoch);
+                    Trace.WriteLine(fileName);
 
                     DateTime dateTime = File.GetLastWriteTime(file);
                     string dte = "";
@@ -280,7 +278,7 @@ namespace SitemapWriter1
                     try
                     {
                         // A null extension list indexes every file.
-                        if (SkipFileExtensions == null || SkipFileExtensions.Contains(Path.GetExtension(file)))
+                        if (IncludedFileExtensions == null || IncludedFileExtensions.Contains(Path.GetExtension(file)))
                         {
                             PagesFound--;
                             // Hash signs are escaped as %23 so they are not read as a fragment,
