@@ -91,7 +91,7 @@ public class MySettings : AppSettings<MySettings>
 
     public override string ToString()
     {
-        return JsonSerializer.Serialize<MySettings>(this as MySettings, jsonOptions);
+        return JsonSerializer.Serialize<MySettings>(this, jsonOptions);
     }
 
 }

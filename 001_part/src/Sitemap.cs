@@ -150,9 +150,9 @@ public class Sitemap
         // With no entries the result is empty. Otherwise each path is followed by a newline, in
         // dictionary enumeration order.
         string list = String.Empty;
-        foreach (string doc in urls.Keys)
+        foreach (string file in urls.Keys)
         {
-            list += doc + "\n";
+            list += file + "\n";
         }
         return list;
     }

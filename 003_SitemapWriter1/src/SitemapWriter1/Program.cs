@@ -34,8 +34,8 @@ namespace SitemapWriter1
 					"q - Quit\n" +
 					"> ");
 
-				ConsoleKeyInfo kin = Console.ReadKey();
-				switch (kin.KeyChar)
+				ConsoleKeyInfo keyInfo = Console.ReadKey();
+				switch (keyInfo.KeyChar)
 				{
 					case 's':
 					case 'S':
