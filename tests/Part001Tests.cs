@@ -6,7 +6,7 @@ using Settings001 = Part001::MySettings;
 using Sitemap001 = Part001::Sitemap;
 
 /// <summary>
-/// 001_part, as a caller joins its settings and sitemap classes.
+/// SitemapWiz.Part001, as a caller joins its settings and sitemap classes.
 /// </summary>
 public class Part001Tests
 {

@@ -3,7 +3,7 @@ using System.IO;
 using Xunit;
 
 /// <summary>
-/// 002_SitemapWriter1, as a caller joins its classes. ProcessBaseFolder reads SitemapWizSettings.json
+/// SitemapWiz.Part002, as a caller joins its classes. ProcessBaseFolder reads SitemapWizSettings.json
 /// from the working folder to learn where to write.
 /// </summary>
 [Collection("WorkingFolder")]
